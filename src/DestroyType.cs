@@ -1,0 +1,5 @@
+public enum DestroyType
+{
+	Shoot,
+	Fly
+}

@@ -1,0 +1,5 @@
+public enum MoveStepDir
+{
+	Up,
+	Down
+}
