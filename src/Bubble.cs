@@ -89,7 +89,7 @@ public class Bubble : MonoBehaviour {
 		// Marked inactive at once, before the pop or fall finishes.
 		isActive = false;
 
-		if (destroyType == DestroyType.Transform) {
+		if (destroyType == DestroyType.Shoot) {
 
 			isDestroyTransform = true;
 
