@@ -72,9 +72,9 @@ public class LevelsController : MonoBehaviour
 					
 				if(stat.gameData[i].passed){
 					if(!stat.gameData[i+1].passed){
-						// Page holding level i+1; e.g. with 16 per screen, i = 24 gives
-						// ceil(25/16) = 2, so the page starts at index 16.
-						tmpLvls = Mathf.CeilToInt((float)(i+1)/(float)Ctrl.LEVELS_PER_SCREEN);
+						// Page holding index i+1; e.g. with 20 per screen, i = 19 gives
+						// 20/20 + 1 = 2, so the page starts at index 20.
+						tmpLvls = (i+1)/Ctrl.LEVELS_PER_SCREEN + 1;
 						break;
 					}
 				}
