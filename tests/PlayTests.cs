@@ -131,3 +131,80 @@ public class BombTests : GameTest
 		Assert.Contains("sprite gun ", Screen);
 	}
 }
+
+public class EndOfGameTests : GameTest
+{
+	const int Red = 0, Green = 3;
+
+	void Win()
+	{
+		PlayBoard(1, new Dictionary<(int, int), int> { [(1, 4)] = Red, [(1, 5)] = Red }, Red, steps: 10);
+		Shoot(Cell(1, 5).x, Cell(1, 5).y, 40);
+		Assert.DoesNotContain("_endGame", Screen);
+		Run("wait 60");
+	}
+
+	[Fact]
+	public void AnEmptyBoardWinsWithStarsAndAStepBonusAndSavesPassedAndRecord()
+	{
+		Win();
+		Assert.Equal("2400", Text("_endGame_highScore_txt"));
+		Assert.Contains("image _endGame_winImg", Screen);
+		Assert.Contains("image _endGame_star_1", Screen);
+		Assert.DoesNotContain("image _endGame_star_2", Screen);
+		Assert.Contains("image _endGame_next", Screen);
+		Assert.True(Stat.gameData[0].passed);
+		Assert.Equal(2400, Stat.gameData[0].record);
+	}
+
+	[Fact]
+	public void RunningOutOfStepsLoses()
+	{
+		PlayBoard(1, new Dictionary<(int, int), int> { [(1, 0)] = Green, [(1, 5)] = Red }, Green, steps: 1);
+		Shoot(Cell(1, 5).x, Cell(1, 5).y, 100);
+		Assert.Contains("image _endGame_loseImg", Screen);
+		Assert.DoesNotContain("image _endGame_next", Screen);
+		Assert.False(Stat.gameData[0].passed);
+	}
+
+	[Fact]
+	public void TheEndPanelReplaysTheStartingBoardThenPlaysTheNextLevel()
+	{
+		Win();
+		Run("click 1 0.7");
+		Assert.Equal("Level 1", Text("_play_level"));
+		Assert.Equal(2, Count("red"));
+		Shoot(Cell(1, 5).x, Cell(1, 5).y, 100);
+		Run("click 1.3 0.7");
+		Assert.Equal("Level 2", Text("_play_level"));
+	}
+
+	[Fact]
+	public void TheEndPanelExitReturnsToTheLevelList()
+	{
+		Win();
+		Run("click 0.7 0.7");
+		Assert.Equal("_levels", Scene);
+	}
+
+	[Fact]
+	public void BackTwiceDuringPlayReturnsToTheSceneTheGameWasStartedFrom()
+	{
+		Start(android: true);
+		Run("click 1 0.9", "click 0.578 1.5", "back");
+		Assert.Contains("java: new java.lang.String(\"Press #back again, to end level.\")", log);
+		Assert.Equal("_play", Scene);
+		Run("wait 60", "back");
+		Assert.Equal("_levels", Scene);
+	}
+
+	[Fact]
+	public void PausingDeletesTheAutosave()
+	{
+		Start();
+		Run("click 1 0.9", "click 0.578 1.5");
+		Assert.True(File.Exists(Path.Combine(data, "asave.json")));
+		Run("pause");
+		Assert.False(File.Exists(Path.Combine(data, "asave.json")));
+	}
+}
