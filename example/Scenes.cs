@@ -103,16 +103,15 @@ public class Scenes
 	static Image Picture(string name, float x, float y, GameObject parent, bool enabled = true, float fill = 1)
 	{
 		var image = Child(parent, name, x, y).AddComponent<Image>();
-		image.sprite = new Sprite(name, 0.1f, 0.1f);
 		image.enabled = enabled;
 		image.fillAmount = fill;
 		return image;
 	}
 
-	static GameObject Camera(float z = -10)
+	static GameObject Camera()
 	{
-		var go = Put("main_camera", 1, 1);
-		go.transform.position = new Vector3(1, 1, z);
+		var go = new GameObject("main_camera");
+		go.transform.position = new Vector3(1, 1, -10);
 		go.AddComponent<UnityEngine.Camera>().orthographicSize = 1;
 		return go;
 	}

@@ -97,7 +97,6 @@ namespace UnityEngine.UI
 
 	public class Image : Behaviour
 	{
-		public Sprite sprite;
 		public float fillAmount = 1;
 	}
 
