@@ -13,6 +13,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	protected const float W = 0.0975f, Pitch = 0.083215f;
+	protected const int Red = 0, Blue = 1, Green = 3;
 	protected readonly string data = Directory.CreateTempSubdirectory("bubbles").FullName;
 	protected readonly List<string> log = new List<string>();
 	protected Host host;

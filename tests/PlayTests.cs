@@ -3,25 +3,17 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class AimAndShootTests : GameTest
 {
-	const int Red = 0, Blue = 1, Green = 3;
-	readonly ITestOutputHelper output;
-
-	public AimAndShootTests(ITestOutputHelper output) { this.output = output; }
-
 	[Fact]
 	public void HoldingDrawsTheGuideAndTheShotLandsBesideTheBubbleAimedAt()
 	{
 		PlayBoard(1, new Dictionary<(int, int), int> { [(1, 0)] = Green, [(1, 5)] = Red, [(1, 10)] = Green }, Blue);
 		var target = Cell(1, 5);
 		Run("press 0.99 0.5");
-		output.WriteLine(Screen);
 		Assert.True(Screen.Split('\n').Count(l => l.StartsWith("sprite aim(Clone) aim_blue")) > 5);
 		Shoot(target.x, target.y, 60);
-		output.WriteLine(Screen);
 		Assert.DoesNotContain("aim(Clone)", Screen);
 		Assert.Contains("sprite bubble_11 blue (1.023, 1.000)", Screen);
 		Assert.Contains("sprite bubble_5 red (0.974, 1.083)", Screen);
@@ -32,7 +24,6 @@ public class AimAndShootTests : GameTest
 	{
 		PlayBoard(1, Enumerable.Range(0, 11).ToDictionary(c => (1, c), c => Green), Red);
 		Shoot(0.5f, 0.3f, 150);
-		output.WriteLine(Screen);
 		Assert.Contains("sprite bubble_11 red", Screen);
 	}
 
@@ -41,7 +32,6 @@ public class AimAndShootTests : GameTest
 	{
 		PlayBoard(15, Enumerable.Range(1, 15).ToDictionary(l => (l, 0), l => Green), Red, Blue);
 		Shoot(0.99f, 1.5f);
-		output.WriteLine(Screen);
 		Assert.Null(UnityEngine.Engine.Find("bubble_165"));
 		Assert.Contains("sprite gun blue (0.990, 0.185)", Screen);
 		Assert.Equal("29", Text("_play_stepsCol"));
@@ -50,7 +40,6 @@ public class AimAndShootTests : GameTest
 
 public class PopTests : GameTest
 {
-	const int Red = 0, Blue = 1, Green = 3;
 
 	[Fact]
 	public void ThreeOfAColourPopTheBubblesCutOffFallAndTheGridMovesDown()
@@ -94,7 +83,6 @@ public class PopTests : GameTest
 
 public class BombTests : GameTest
 {
-	const int Red = 0, Green = 3;
 
 	[Fact]
 	public void AShotClearingSeventeenGrantsABombThatExplodesTwoRingsAround()
@@ -134,7 +122,6 @@ public class BombTests : GameTest
 
 public class EndOfGameTests : GameTest
 {
-	const int Red = 0, Green = 3;
 
 	void Win()
 	{
