@@ -40,7 +40,6 @@ public class AimAndShootTests : GameTest
 
 public class PopTests : GameTest
 {
-
 	[Fact]
 	public void ThreeOfAColourPopTheBubblesCutOffFallAndTheGridMovesDown()
 	{
@@ -83,7 +82,6 @@ public class PopTests : GameTest
 
 public class BombTests : GameTest
 {
-
 	[Fact]
 	public void AShotClearingSeventeenGrantsABombThatExplodesTwoRingsAround()
 	{
@@ -122,7 +120,6 @@ public class BombTests : GameTest
 
 public class EndOfGameTests : GameTest
 {
-
 	void Win()
 	{
 		PlayBoard(1, new Dictionary<(int, int), int> { [(1, 4)] = Red, [(1, 5)] = Red }, Red, steps: 10);
