@@ -84,14 +84,15 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); throw; }
 		}
 
-		static IEnumerable<MonoBehaviour> Scripts() => Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => !m.removed).ToList();
+		static IEnumerable<MonoBehaviour> Scripts() => Live().SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
 
 		/// <summary>One frame: Start of new scripts, physics, pointer, Update, coroutines, then destroys and a scene load.</summary>
 		public static void Frame()
 		{
 			frameCount++;
 			Time.time = (float)(frameCount * (double)Time.deltaTime);
-			for (var fresh = Scripts().Where(m => !m.started && m.enabled).ToList(); fresh.Count > 0; fresh = Scripts().Where(m => !m.started && m.enabled).ToList())
+			List<MonoBehaviour> fresh;
+			while ((fresh = Scripts().Where(m => !m.started && m.enabled).ToList()).Count > 0)
 				foreach (var script in fresh)
 				{
 					script.started = true;

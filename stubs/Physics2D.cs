@@ -91,7 +91,7 @@ namespace UnityEngine
 		static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
 		internal static IEnumerable<Collider2D> Colliders() =>
-			Engine.Live().SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled && !c.removed);
+			Engine.Live().SelectMany(g => g.components.OfType<Collider2D>()).Where(c => c.enabled);
 
 		/// <summary>The nearest collider along the ray; a zero direction tests the origin only.</summary>
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) =>
