@@ -409,7 +409,7 @@ public class BubbleGun : MonoBehaviour {
 				tmp.x = Ctrl.Inst.worldMinX + b_width * posInLINE - b_width / 2;
 			}
 			
-			ballIsActive = !ballIsActive;
+			ballIsActive = false;
 			
 			GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
 			GetComponent<Rigidbody2D>().angularVelocity = 0;

@@ -264,10 +264,9 @@ public class GameController : MonoBehaviour {
 					File.Delete (path);
 
 					save = JsonUtility.FromJson<SaveLevel> (levelFile);
-				} else {
-					return;
 				}
-			} else {
+			}
+			if (load == false) {
 				string levelFile = (Resources.Load ("Levels/lvl_" + LEVEL_NUMBER, typeof(TextAsset)) as TextAsset).text;
 				save = JsonUtility.FromJson<SaveLevel> (levelFile);
 				HI_SCORE = save.HI_SCORE;
@@ -664,7 +663,7 @@ public class GameController : MonoBehaviour {
 
 
 			// RETURN BALL
-			if (spritesToDel.Count <= 2 && explosionToDel == null) {
+			if (spritesToDel.Count <= 2 && SpriteClicked.GetComponent<BubbleGun> ().prefType != 7) {
 				SUPER_BOMB_SHOOTS_KILL_CUR = 0;
 
 				for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
@@ -1197,8 +1196,8 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// When every slot is null the level is cleared. For numbered levels it is marked passed and
-	/// the record is kept in the statistics file, indexed by LEVEL_NUMBER - 1.
+	/// When every slot is null the level is cleared. For numbered levels it is marked passed once the
+	/// score reaches LOW_SCORE, and the record is kept in the statistics file, indexed by LEVEL_NUMBER - 1.
 	/// </summary>
 	bool checkLastBubbles ()
 	{
@@ -1214,7 +1213,8 @@ public class GameController : MonoBehaviour {
 		if (foul) {
 			if (Ctrl.Inst.gameState != 3) {
 				
-				stat.gameData [LEVEL_NUMBER - 1].passed = true;
+				if (SCORE >= save.LOW_SCORE)
+					stat.gameData [LEVEL_NUMBER - 1].passed = true;
 				if (SCORE > stat.gameData [LEVEL_NUMBER - 1].record) {
 					stat.gameData [LEVEL_NUMBER - 1].record = SCORE;
 				}
@@ -1303,8 +1303,9 @@ public class GameController : MonoBehaviour {
 			_endGame_loseImg.GetComponent<Image> ().enabled = true;
 		}
 
-		if (SCORE > stat.gameData [LEVEL_NUMBER - 1].record) {
-			stat.gameData [LEVEL_NUMBER - 1].record = SCORE;
+		if (SCORE > stat.gameData [LEVEL_NUMBER - 1].record || stat.gameData [LEVEL_NUMBER - 1].passed) {
+			if (SCORE > stat.gameData [LEVEL_NUMBER - 1].record)
+				stat.gameData [LEVEL_NUMBER - 1].record = SCORE;
 
 			string json = JsonUtility.ToJson (stat);
 			string path = Path.Combine (Application.persistentDataPath, Ctrl.Inst.STATISTIC_FILE);

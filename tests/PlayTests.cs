@@ -164,6 +164,29 @@ public class EndOfGameTests : GameTest
 	}
 
 	[Fact]
+	public void AClearedBoardIsSavedAsPassedOnlyWhenTheEndPanelShowsAWin()
+	{
+		PlayBoard(1, new Dictionary<(int, int), int> { [(1, 4)] = Red, [(1, 5)] = Red }, Red, steps: 2);
+		Shoot(Cell(1, 5).x, Cell(1, 5).y, 100);
+		Assert.Contains("image _endGame_loseImg", Screen);
+		Assert.False(Stat.gameData[0].passed);
+		WriteStat(100, (false, 3000));
+		Win();
+		Assert.True(Stat.gameData[0].passed);
+		Assert.Equal(3000, Stat.gameData[0].record);
+	}
+
+	[Fact]
+	public void ReplayAfterAPauseRemovedTheAutosaveStartsTheLevelAfresh()
+	{
+		Win();
+		Run("pause", "resume", "click 1 0.7");
+		Assert.Equal("Level 1", Text("_play_level"));
+		Assert.Equal("35", Text("_play_stepsCol"));
+		Assert.True(Screen.Contains("sprite bubble_") && Screen.Contains("sprite gun "));
+	}
+
+	[Fact]
 	public void TheEndPanelExitReturnsToTheLevelList()
 	{
 		Win();
