@@ -1,11 +1,8 @@
 using UnityEngine;
-using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 public class MenuItems : MonoBehaviour 
 {
-	private static Dictionary<string, int> Add;
-
 	/// <summary>
 	/// The action is picked by the clicked object's name, so scene object names must match these
 	/// cases exactly.
