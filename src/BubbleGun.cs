@@ -362,13 +362,13 @@ public class BubbleGun : MonoBehaviour {
 			GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
 			GetComponent<Rigidbody2D>().angularVelocity = 0;
 			transform.position = tmpPos;
-			GetComponent<BubbleGun>().enabled = false; // Это уже совсем очевидно
+			enabled = false; // Это уже совсем очевидно
 			
 			gameObject.AddComponent<Bubble>(); // Сделаем кусочек пули пузырем
 			// The new id is the next index in Ctrl.sprites, so the add below must come after it.
 			int id = Ctrl.Inst.sprites.Count; // с идентификатором своей
 			gameObject.GetComponent<Bubble>().id = id; // позиции в массиве
-			gameObject.GetComponent<Bubble>().prefType = gameObject.GetComponent<BubbleGun>().prefType;
+			gameObject.GetComponent<Bubble>().prefType = prefType;
 			
 			Events e = new Events();
 			e.id = id;
@@ -414,12 +414,12 @@ public class BubbleGun : MonoBehaviour {
 			GetComponent<Rigidbody2D>().velocity = new Vector2(0, 0);
 			GetComponent<Rigidbody2D>().angularVelocity = 0;
 			transform.position = tmp;
-			GetComponent<BubbleGun>().enabled = false; // Это уже совсем очевидно
+			enabled = false; // Это уже совсем очевидно
 			
 			gameObject.AddComponent<Bubble>(); // Сделаем кусочек пули пузырем 
 			int id = Ctrl.Inst.sprites.Count; // с идентификатором своей 
 			gameObject.GetComponent<Bubble>().id = id; // позиции в массиве 
-			gameObject.GetComponent<Bubble>().prefType = gameObject.GetComponent<BubbleGun>().prefType;
+			gameObject.GetComponent<Bubble>().prefType = prefType;
 			
 			Events e = new Events();
 			e.id = id;

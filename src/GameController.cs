@@ -156,7 +156,6 @@ public class GameController : MonoBehaviour {
 		GameObject go = Instantiate (b_blue) as GameObject;
 		b_width = go.GetComponent<SpriteRenderer> ().sprite.bounds.size.x;
 
-		Vector3 scale = go.transform.localScale;
 		// The layout is tuned for a 4:3 height-to-width screen. On a 1920x1080 portrait screen
 		// currentAR is about 1.78, so the playfield is 2 / 1.78 ≈ 1.125 world units wide and
 		// bubbles are scaled by 1.333 / 1.78 = 0.75.
@@ -417,7 +416,7 @@ public class GameController : MonoBehaviour {
 		// the shuffle.
 		ArrayList bubblesPrefType = new ArrayList ();
 		for (int i = 0; i < spritesCount; i++) {
-			bubblesPrefType.Add (prefsId [(int)Random.Range (0, COLORS_COL)]);
+			bubblesPrefType.Add (prefsId [Random.Range (0, COLORS_COL)]);
 		}
 
 		int bubbleNull = (int)(spritesCount * DENSITY);
@@ -512,7 +511,7 @@ public class GameController : MonoBehaviour {
 
 
 		if (load == false) {
-			CUR_GUN_PREF_TYPE = prefsIdGun [(int)Random.Range (0, COLORS_COL)];
+			CUR_GUN_PREF_TYPE = prefsIdGun [Random.Range (0, COLORS_COL)];
 		}
 
 		addedSprite = addSprite (0.99f, 0.185f, bubble_scale, CUR_GUN_PREF_TYPE, 0);
@@ -538,7 +537,7 @@ public class GameController : MonoBehaviour {
 
 
 		if (load == false) {
-			GUN2_PREF_TYPE = prefsIdGun [(int)Random.Range (0, COLORS_COL)];
+			GUN2_PREF_TYPE = prefsIdGun [Random.Range (0, COLORS_COL)];
 		}
 
 		Vector3 gun2_scale = bubble_scale * 0.8f;
@@ -584,9 +583,7 @@ public class GameController : MonoBehaviour {
 		Vector3 pos = new Vector3 (x, y, 5f);
 
 		if (prefType == 7 || prefType == 8) {
-			Vector3 v = pos;
-			v.z = -7f;
-			pos = v;
+			pos.z = -7f;
 		}
 
 		if (prefType == -1) {
@@ -594,8 +591,7 @@ public class GameController : MonoBehaviour {
 		} else {
 			GameObject go;
 			if (prefType == 7 || prefType == 8) {
-				Object b_pref = b_prefs [prefType];
-				go = Instantiate (b_pref) as GameObject;
+				go = Instantiate (b_prefs [prefType]) as GameObject;
 			} else {
 				go = Instantiate (bubble) as GameObject;
 			}
@@ -697,7 +693,7 @@ public class GameController : MonoBehaviour {
 
 				if (SUPER_BOMB_SHOOTS_KILL_CUR >= SUPER_BOMB_SHOOTS_KILL_FOR) {
 					SUPER_BOMB_SHOOTS_KILL_CUR = 0;
-					superBombProgressImg.GetComponent<Image> ().fillAmount = 0f;
+					superBombProgressImg.fillAmount = 0f;
 					addBomb (2);
 				}
 
@@ -734,7 +730,7 @@ public class GameController : MonoBehaviour {
 				}
 			}
 			// Shows the streak as a fraction of the target, for example 3 of 7 gives about 0.43.
-			superBombProgressImg.GetComponent<Image> ().fillAmount = (1f / SUPER_BOMB_SHOOTS_KILL_FOR) * SUPER_BOMB_SHOOTS_KILL_CUR;
+			superBombProgressImg.fillAmount = (1f / SUPER_BOMB_SHOOTS_KILL_FOR) * SUPER_BOMB_SHOOTS_KILL_CUR;
 			checkStartLineAround ();
 			checkLastBubbles ();
 
@@ -816,8 +812,7 @@ public class GameController : MonoBehaviour {
 				showToast ("Press #back again, to end level.");
 			} else {
 				if (Time.time - back_pressed_time < 2f) {
-					string lvlBack = Ctrl.Inst.prevScene;
-					SceneManager.LoadScene (lvlBack);
+					SceneManager.LoadScene (Ctrl.Inst.prevScene);
 				} else {
 					back_pressed_time = Time.time;
 					showToast ("Press #back again, to end level.");
@@ -962,7 +957,7 @@ public class GameController : MonoBehaviour {
 		}
 
 
-		GUN2_PREF_TYPE = prefsIdGun [(int)Random.Range (0, COLORS_COL)];
+		GUN2_PREF_TYPE = prefsIdGun [Random.Range (0, COLORS_COL)];
 		Vector3 gun2_scale = sprites_scale_vec * 0.8f;
 		addedSprite = addSprite (0f, 0f, gun2_scale, GUN2_PREF_TYPE, 0);
 		if (addedSprite != null) {
@@ -1264,9 +1259,9 @@ public class GameController : MonoBehaviour {
 		_endGame_highScore_txt.text = SCORE.ToString ();
 
 		if (Ctrl.Inst.gameState == 3) {
-			_endGame_star_1.GetComponent<Image> ().enabled = true;
-			_endGame_star_2.GetComponent<Image> ().enabled = true;
-			_endGame_star_3.GetComponent<Image> ().enabled = true;
+			_endGame_star_1.enabled = true;
+			_endGame_star_2.enabled = true;
+			_endGame_star_3.enabled = true;
 			return;
 		}
 
@@ -1281,26 +1276,26 @@ public class GameController : MonoBehaviour {
 		// A level is won only when the board is empty and the score reaches the level's LOW_SCORE.
 		// Star 2 needs two thirds of HI_SCORE, and star 3 needs the full HI_SCORE.
 		if (SCORE >= save.LOW_SCORE && foul) {
-			_endGame_winImg.GetComponent<Image> ().enabled = true;
+			_endGame_winImg.enabled = true;
 			_endGame_next.GetComponent<Image> ().enabled = true;
-			_endGame_next.GetComponent<Button> ().enabled = true;
+			_endGame_next.enabled = true;
 
 			int nextLvl = LEVEL_NUMBER + 1;
 			if (nextLvl > Ctrl.LEVELS_COUNT)
 				SceneManager.LoadScene ("_levels");
 
 
-			_endGame_star_1.GetComponent<Image> ().enabled = true;
+			_endGame_star_1.enabled = true;
 			if (SCORE >= HI_SCORE / 1.5f) {
-				_endGame_star_2.GetComponent<Image> ().enabled = true;
+				_endGame_star_2.enabled = true;
 			}
 			if (SCORE >= save.HI_SCORE) {
-				_endGame_star_3.GetComponent<Image> ().enabled = true;
+				_endGame_star_3.enabled = true;
 			}
 
 			stat.gameData [LEVEL_NUMBER - 1].passed = true;
 		} else {
-			_endGame_loseImg.GetComponent<Image> ().enabled = true;
+			_endGame_loseImg.enabled = true;
 		}
 
 		if (SCORE > stat.gameData [LEVEL_NUMBER - 1].record || stat.gameData [LEVEL_NUMBER - 1].passed) {

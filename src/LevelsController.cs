@@ -26,7 +26,7 @@ public class LevelsController : MonoBehaviour
 	/// </summary>
 	void Start () 
 	{
-		float cScreenRatio = ((float)Screen.width/(float)Screen.height);
+		float cScreenRatio = (float)Screen.width/Screen.height;
 
 		float glWidth = 2f;
 		// Canvas width is 2 × aspect ratio; a 1080×1920 screen gives 1.125.
@@ -66,7 +66,7 @@ public class LevelsController : MonoBehaviour
 			{
 				if(i+1 >= stat.gameData.Count){
 					// Reached at the last entry only when every earlier level is passed.
-					tmpLvls = (int)Mathf.Ceil((float)i/(float)Ctrl.LEVELS_PER_SCREEN);
+					tmpLvls = (int)Mathf.Ceil((float)i/Ctrl.LEVELS_PER_SCREEN);
 					break;
 				}
 					
@@ -104,8 +104,7 @@ public class LevelsController : MonoBehaviour
 			if(stat.gameData[i].passed)
 			{
 				//show star
-				int lvlVar = ((i + 1));
-				TextAsset txt    = (TextAsset)Resources.Load("Levels/lvl_" + lvlVar, typeof(TextAsset));
+				TextAsset txt    = (TextAsset)Resources.Load("Levels/lvl_" + (i + 1), typeof(TextAsset));
                	string json_string = txt.text;
 				SaveLevel lvl = JsonUtility.FromJson<SaveLevel>(json_string);
 				

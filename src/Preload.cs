@@ -11,16 +11,13 @@ public class Preload : MonoBehaviour
 	/// </summary>
 	void Start () 
 	{
-		string goMove = "_start";
-
 		string filePath = Path.Combine(Application.persistentDataPath, Ctrl.Inst.STATISTIC_FILE);
 		
 		//load stat
 		if(File.Exists(filePath))
 		{
-			SaveGameData stat = new SaveGameData();
 			string json_string = File.ReadAllText(filePath);
-			stat = JsonUtility.FromJson<SaveGameData>(json_string);
+			SaveGameData stat = JsonUtility.FromJson<SaveGameData>(json_string);
 
 			// Pads a shorter save with unpassed, zero-record entries and keeps existing progress;
 			// a longer save is left as it is.
@@ -35,9 +32,8 @@ public class Preload : MonoBehaviour
 				}
 				//save stat
 				string json_string2 = JsonUtility.ToJson(stat);
-				string filePath2 = Path.Combine(Application.persistentDataPath, Ctrl.Inst.STATISTIC_FILE);
-				File.Delete(filePath2);
-				File.WriteAllText(filePath2, json_string2);
+				File.Delete(filePath);
+				File.WriteAllText(filePath, json_string2);
 			}
 		}
 
@@ -56,11 +52,10 @@ public class Preload : MonoBehaviour
 				stat.gameData.Add(tmpGD);
 			}
 			string json_string = JsonUtility.ToJson(stat);
-			string filePath2 = Path.Combine(Application.persistentDataPath, Ctrl.Inst.STATISTIC_FILE);
-			File.WriteAllText(filePath2, json_string);
+			File.WriteAllText(filePath, json_string);
 		}
 
-		Ctrl.Inst.nextScene = goMove;
+		Ctrl.Inst.nextScene = "_start";
 		SceneManager.LoadScene("_loading");
 	}
 }
