@@ -19,7 +19,7 @@ public class BubbleGun : MonoBehaviour {
 	private float y;
 	private float minAngle;
 	private float maxAngle;
-	private bool postAngelBubble;
+	private bool postAngleBubble;
 	private float angle;
 	private GameObject lastAimTouch;
 	private Vector3 lastAimPos;
@@ -89,7 +89,7 @@ public class BubbleGun : MonoBehaviour {
 			// The guide stopped after a wall bounce without a target; once the bubble reaches the
 			// last guide dot, trigger contacts are allowed to snap it.
 			if (lastAimTouch == null && Vector2.Distance(transform.position, lastAimPos) <= b_width/2) {
-				postAngelBubble = true;
+				postAngleBubble = true;
 			}
 			
 			x = x + Time.deltaTime * speed * Mathf.Cos(degToRad(angle));
@@ -118,11 +118,11 @@ public class BubbleGun : MonoBehaviour {
 			er.type = 10; // Перестраиваем префаб выстрела.
 			Ctrl.Inst.events.Add(er);
 			
-			// A bomb also sends type 81 so its explosion still runs after it leaves the field.
+			// A super bomb also sends type 81, which stops its flight sound.
 			if (prefType == 8) {
-				Events bbb = new Events();
-				bbb.type = 81; // Костыль, чтобы открытые префабы все же взрывались.
-				Ctrl.Inst.events.Add(bbb);
+				Events stopSound = new Events();
+				stopSound.type = 81; // Костыль, чтобы открытые префабы все же взрывались.
+				Ctrl.Inst.events.Add(stopSound);
 			}
 			
 			Destroy(gameObject);
@@ -190,7 +190,7 @@ public class BubbleGun : MonoBehaviour {
 			float _y = y;
 			// Each guide dot is 0.05 units further on; at most 100 dots, so the guide is at most 5
 			// units long.
-			float tmp = 0.05f;
+			float dotStep = 0.05f;
 			int cnt = 0; // Кол-во точек после соприкосновения со стеной.
 			bool touch = false; // Прицел коснулся стены.
 			float _angle = angle;
@@ -208,8 +208,8 @@ public class BubbleGun : MonoBehaviour {
 					}
 				}
 				
-				_x = _x + tmp * Mathf.Cos(degToRad(_angle));
-				_y = _y + tmp * (-1) * Mathf.Sin(degToRad(_angle)) * (-1);
+				_x = _x + dotStep * Mathf.Cos(degToRad(_angle));
+				_y = _y + dotStep * (-1) * Mathf.Sin(degToRad(_angle)) * (-1);
 				
 				// Прицел коснулся границы.
 				if (_x - b_width/2 <= Ctrl.Inst.worldMinX) { // Левая граница.
@@ -244,9 +244,9 @@ public class BubbleGun : MonoBehaviour {
 				if (prefType != 8) {
 					// Two short rays sideways to the dot's position vector find bubbles beside the
 					// path, not just on it.
-					Vector2 leftRightBootom = new Vector2(pos.y, -pos.x);
+					Vector2 leftRightBottom = new Vector2(pos.y, -pos.x);
 					Vector2 leftRightTop = new Vector2(-pos.y, pos.x);
-					hit = Physics2D.Raycast(pos, leftRightBootom, b_width / 6);
+					hit = Physics2D.Raycast(pos, leftRightBottom, b_width / 6);
 					// Пузырь.
 					if (hit.collider != null && hit.collider.GetComponent<Bubble>() != null) {
 						lastAimPos = ((GameObject)aims[aims.Count - 1]).transform.position;
@@ -282,7 +282,7 @@ public class BubbleGun : MonoBehaviour {
 	// NOTE взаимодействие границ пузырей и обжекта.
 	private void OnTriggerEnter2D (Collider2D col) {
 		// К пузырю приклеился новый.
-		if (postAngelBubble && ballIsActive) {
+		if (postAngleBubble && ballIsActive) {
 			findPosition(col);
 		}
 		

@@ -621,26 +621,26 @@ public class GameController : MonoBehaviour {
 	void eventsControl (Events eve)
 	{
 		if (eve.type == 0) {
-			GameObject SpriteClicked = eve.obj;
+			GameObject sprite = eve.obj;
 
 			spritesToDel.Clear ();
 
-			if (SpriteClicked.GetComponent<BubbleGun> ().prefType == 8) {
+			if (sprite.GetComponent<BubbleGun> ().prefType == 8) {
 				audioSource.clip = superBombFly;
 				audioSource.Play ();
 			}
 
-			if (SpriteClicked.GetComponent<BubbleGun> ().prefType == 7) {
+			if (sprite.GetComponent<BubbleGun> ().prefType == 7) {
 				CUR_LEFT_BOMB_PREF_TYPE = -1;
 
-				Vector3 pos = SpriteClicked.transform.position;
+				Vector3 pos = sprite.transform.position;
 				pos.z = -7f;
-				SpriteClicked.transform.position = pos;
+				sprite.transform.position = pos;
 
 				GameObject go = Instantiate (bombExplosion) as GameObject;
-				SpriteClicked.GetComponentInChildren<ParticleSystem> ().Stop ();
-				SpriteClicked.GetComponent<SpriteRenderer> ().enabled = false;
-				go.transform.position = SpriteClicked.transform.position;
+				sprite.GetComponentInChildren<ParticleSystem> ().Stop ();
+				sprite.GetComponent<SpriteRenderer> ().enabled = false;
+				go.transform.position = sprite.transform.position;
 				go.GetComponent<ParticleSystem> ().Play ();
 
 				explosionToDel = go;
@@ -650,16 +650,16 @@ public class GameController : MonoBehaviour {
 
 				// A bomb (type 7) clears two rings of neighbours of any colour. A normal shot
 				// floods over connected bubbles of its own colour.
-				spritesToDel.AddRange (_findClaster (SpriteClicked, ClasterType.all, 2));
-				spritesToDel.Add (SpriteClicked);
+				spritesToDel.AddRange (_findClaster (sprite, ClasterType.all, 2));
+				spritesToDel.Add (sprite);
 			} else {
-				spritesToDel.AddRange (_findClaster (SpriteClicked, ClasterType.color, 0));
-				spritesToDel.Add (SpriteClicked);
+				spritesToDel.AddRange (_findClaster (sprite, ClasterType.color, 0));
+				spritesToDel.Add (sprite);
 			}
 
 
 			// RETURN BALL
-			if (spritesToDel.Count <= 2 && SpriteClicked.GetComponent<BubbleGun> ().prefType != 7) {
+			if (spritesToDel.Count <= 2 && sprite.GetComponent<BubbleGun> ().prefType != 7) {
 				SUPER_BOMB_SHOOTS_KILL_CUR = 0;
 
 				for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
@@ -669,17 +669,17 @@ public class GameController : MonoBehaviour {
 					spritesToDel.Clear ();
 				}
 			} else {
-				if (SpriteClicked.GetComponent<BubbleGun> ().prefType != 7) {
+				if (sprite.GetComponent<BubbleGun> ().prefType != 7) {
 					audioSource.clip = bubbleKill;
 					audioSource.Play ();
 				}
 
 				if (bomb2 == null && 
-					(SpriteClicked.GetComponent<BubbleGun> ().prefType != 7 && SpriteClicked.GetComponent<BubbleGun> ().prefType != 8)) {
+					(sprite.GetComponent<BubbleGun> ().prefType != 7 && sprite.GetComponent<BubbleGun> ().prefType != 8)) {
 					SUPER_BOMB_SHOOTS_KILL_CUR += 1;
 				}
 
-				if ((SpriteClicked.GetComponent<BubbleGun> ().prefType != 7 && SpriteClicked.GetComponent<BubbleGun> ().prefType != 8) && spritesToDel.Count >= BOMB_BUBBLES_FOR && bomb1 == null) {
+				if ((sprite.GetComponent<BubbleGun> ().prefType != 7 && sprite.GetComponent<BubbleGun> ().prefType != 8) && spritesToDel.Count >= BOMB_BUBBLES_FOR && bomb1 == null) {
 					int type = -1;
 
 					// When BOMB_MAX is zero, type stays -1. addBomb then sets nothing, and
@@ -1021,7 +1021,7 @@ public class GameController : MonoBehaviour {
 	/// which does not recurse again. The finded flag stops a bubble from being collected twice, and
 	/// callers must reset it afterwards.
 	/// </summary>
-	ArrayList _findClaster (GameObject SpriteClicked, ClasterType clasterType, int depth)
+	ArrayList _findClaster (GameObject sprite, ClasterType clasterType, int depth)
 	{
 		ArrayList spritesList = new ArrayList ();
 
@@ -1035,12 +1035,12 @@ public class GameController : MonoBehaviour {
 
 		float scale = Ctrl.Inst.b_width;
 
-		float posX = SpriteClicked.transform.position.x;
-		float posY = SpriteClicked.transform.position.y;
+		float posX = sprite.transform.position.x;
+		float posY = sprite.transform.position.y;
 
 
-		if (SpriteClicked.GetComponent<Bubble> () != null) {
-			SpriteClicked.GetComponent<Bubble> ().finded = true;
+		if (sprite.GetComponent<Bubble> () != null) {
+			sprite.GetComponent<Bubble> ().finded = true;
 		}
 		pos.Add (new Vector2 (posX + scale / 2f, posY + scale / 2f));
 		dir.Add (new Vector2 (1, 1));
@@ -1066,7 +1066,7 @@ public class GameController : MonoBehaviour {
 				if (!hit.collider.GetComponent<Bubble> ().finded) {
 					if (clasterType == ClasterType.color) {
 
-						if (hit.collider.GetComponent<Bubble> ().prefType == SpriteClicked.GetComponent<Bubble> ().prefType) {
+						if (hit.collider.GetComponent<Bubble> ().prefType == sprite.GetComponent<Bubble> ().prefType) {
 							spritesList.Add (hit.collider.gameObject);
 							hit.collider.GetComponent<Bubble> ().finded = true;
 
@@ -1108,19 +1108,19 @@ public class GameController : MonoBehaviour {
 		for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
 			if (Ctrl.Inst.sprites [i] == null)
 				continue;
-			GameObject SpriteClicked = (GameObject)Ctrl.Inst.sprites [i];
-			SpriteClicked.GetComponent<Bubble> ().finded = false;
+			GameObject sprite = (GameObject)Ctrl.Inst.sprites [i];
+			sprite.GetComponent<Bubble> ().finded = false;
 
-			if (!SpriteClicked.GetComponent<Bubble> ().floatingChecked) {
+			if (!sprite.GetComponent<Bubble> ().floatingChecked) {
 				
-				Vector2 pos = new Vector2 (SpriteClicked.transform.position.x, SpriteClicked.transform.position.y);
+				Vector2 pos = new Vector2 (sprite.transform.position.x, sprite.transform.position.y);
 				Vector2 dir = new Vector2 (0f, 1f);
 				RaycastHit2D[] hit = Physics2D.RaycastAll (pos, dir, b_width);
 
 				if (hit.Length == 2 && hit [1].collider.name == "border_top") {
-					SpriteClicked.GetComponent<Bubble> ().floatingChecked = true;
+					sprite.GetComponent<Bubble> ().floatingChecked = true;
 
-					ArrayList claster = _findClaster (SpriteClicked, ClasterType.all, 0);
+					ArrayList claster = _findClaster (sprite, ClasterType.all, 0);
 					if (claster.Count > 0) {
 						for (int ii = 0; ii < claster.Count; ii++) {
 							((GameObject)claster [ii]).GetComponent<Bubble> ().floatingChecked = true;
@@ -1133,13 +1133,13 @@ public class GameController : MonoBehaviour {
 		for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
 			if (Ctrl.Inst.sprites [i] == null)
 				continue;
-			GameObject SpriteClicked = (GameObject)Ctrl.Inst.sprites [i];
-			if (!SpriteClicked.GetComponent<Bubble> ().floatingChecked) {
-				spritesList.Add (SpriteClicked);
-				SpriteClicked.GetComponent<Bubble> ().finded = false;
+			GameObject sprite = (GameObject)Ctrl.Inst.sprites [i];
+			if (!sprite.GetComponent<Bubble> ().floatingChecked) {
+				spritesList.Add (sprite);
+				sprite.GetComponent<Bubble> ().finded = false;
 			} else {
-				SpriteClicked.GetComponent<Bubble> ().floatingChecked = false;
-				SpriteClicked.GetComponent<Bubble> ().finded = false;
+				sprite.GetComponent<Bubble> ().floatingChecked = false;
+				sprite.GetComponent<Bubble> ().finded = false;
 			}
 		}
 
@@ -1196,16 +1196,16 @@ public class GameController : MonoBehaviour {
 	/// </summary>
 	bool checkLastBubbles ()
 	{
-		bool foul = true;
+		bool boardEmpty = true;
 
 		for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
 			if (Ctrl.Inst.sprites [i] != null) {
-				foul = false;
+				boardEmpty = false;
 				break;
 			}
 		}
 
-		if (foul) {
+		if (boardEmpty) {
 			if (Ctrl.Inst.gameState != 3) {
 				
 				if (SCORE >= save.LOW_SCORE)
@@ -1226,7 +1226,7 @@ public class GameController : MonoBehaviour {
 			StartCoroutine (Co_WaitForSeconds ());
 		}
 
-		return foul;
+		return boardEmpty;
 	}
 
 	IEnumerator Co_WaitForSeconds ()
@@ -1265,17 +1265,17 @@ public class GameController : MonoBehaviour {
 			return;
 		}
 
-		bool foul = true;
+		bool boardEmpty = true;
 		for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
 			if (Ctrl.Inst.sprites [i] != null) {
-				foul = false;
+				boardEmpty = false;
 				break;
 			}
 		}
 
 		// A level is won only when the board is empty and the score reaches the level's LOW_SCORE.
 		// Star 2 needs two thirds of HI_SCORE, and star 3 needs the full HI_SCORE.
-		if (SCORE >= save.LOW_SCORE && foul) {
+		if (SCORE >= save.LOW_SCORE && boardEmpty) {
 			_endGame_winImg.enabled = true;
 			_endGame_next.GetComponent<Image> ().enabled = true;
 			_endGame_next.enabled = true;
@@ -1319,12 +1319,12 @@ public class GameController : MonoBehaviour {
 		for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
 			if (Ctrl.Inst.sprites [i] == null)
 				continue;
-			GameObject SpriteClicked = (GameObject)Ctrl.Inst.sprites [i];
-			if (SpriteClicked.GetComponent<Bubble> ().move) {
+			GameObject sprite = (GameObject)Ctrl.Inst.sprites [i];
+			if (sprite.GetComponent<Bubble> ().move) {
 				moveNeeded = true;
 			} else {
 				moveNeeded = true;
-				SpriteClicked.GetComponent<Bubble> ().moveSpriteStep (MoveStepDir.Down, lines);
+				sprite.GetComponent<Bubble> ().moveSpriteStep (MoveStepDir.Down, lines);
 			}
 		}
 
@@ -1346,12 +1346,12 @@ public class GameController : MonoBehaviour {
 		for (int i = 0; i < Ctrl.Inst.sprites.Count; i++) {
 			if (Ctrl.Inst.sprites [i] == null)
 				continue;
-			GameObject SpriteClicked = (GameObject)Ctrl.Inst.sprites [i];
-			if (SpriteClicked.GetComponent<Bubble> ().move) {
+			GameObject sprite = (GameObject)Ctrl.Inst.sprites [i];
+			if (sprite.GetComponent<Bubble> ().move) {
 				moveNeeded = true;
 			} else {
 				moveNeeded = true;
-				SpriteClicked.GetComponent<Bubble> ().moveSpriteStep (MoveStepDir.Up, 1f);
+				sprite.GetComponent<Bubble> ().moveSpriteStep (MoveStepDir.Up, 1f);
 			}
 		}
 
@@ -1441,20 +1441,19 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The parameter HI_SCORE hides the field of the same name. With HI_SCORE = 7000, the first
-	/// third fills up to about 4667 points, so 2333 points show 0.167. The second band is scaled so
-	/// it reaches 1 at HI_SCORE.
+	/// With HI_SCORE = 7000, the first third fills up to about 4667 points, so 2333 points show
+	/// 0.167. The second band is scaled so it reaches 1 at HI_SCORE.
 	/// </summary>
-	void doProgress (float minScore, float HI_SCORE)
+	void doProgress (float minScore, float hiScore)
 	{
 		if (Ctrl.Inst.gameState == 5) {
-			if (SCORE < HI_SCORE / 1.5f) {
-				progressBar.GetComponent<Image> ().fillAmount = (1f / 3f) * (SCORE / (HI_SCORE / 1.5f));
+			if (SCORE < hiScore / 1.5f) {
+				progressBar.GetComponent<Image> ().fillAmount = (1f / 3f) * (SCORE / (hiScore / 1.5f));
 			}
-			if (SCORE >= HI_SCORE / 1.5f && SCORE < HI_SCORE) {
-				progressBar.GetComponent<Image> ().fillAmount = (2f / 3f) * (SCORE / (HI_SCORE / 1.5f));
+			if (SCORE >= hiScore / 1.5f && SCORE < hiScore) {
+				progressBar.GetComponent<Image> ().fillAmount = (2f / 3f) * (SCORE / (hiScore / 1.5f));
 			}
-			if (SCORE >= HI_SCORE) {
+			if (SCORE >= hiScore) {
 				progressBar.GetComponent<Image> ().fillAmount = 1f;
 			}
 		}

@@ -44,7 +44,7 @@ public class LevelsController : MonoBehaviour
 		float curY = 1.5f;
 		float startX = curX;
 
-		float roundX = 0;
+		float buttonsInRow = 0;
 
 		//load stat
 		string filePath = Path.Combine(Application.persistentDataPath, Ctrl.Inst.STATISTIC_FILE);
@@ -60,13 +60,13 @@ public class LevelsController : MonoBehaviour
 		// the first unpassed level.
 		if(Ctrl.Inst.lastState == 0)
 		{
-			int tmpLvls = 1;
+			int page = 1;
 			//find last open level
 			for(int i=0;i<stat.gameData.Count;i++)
 			{
 				if(i+1 >= stat.gameData.Count){
 					// Reached at the last entry only when every earlier level is passed.
-					tmpLvls = (int)Mathf.Ceil((float)i/Ctrl.LEVELS_PER_SCREEN);
+					page = (int)Mathf.Ceil((float)i/Ctrl.LEVELS_PER_SCREEN);
 					break;
 				}
 					
@@ -74,27 +74,26 @@ public class LevelsController : MonoBehaviour
 					if(!stat.gameData[i+1].passed){
 						// Page holding index i+1; e.g. with 20 per screen, i = 19 gives
 						// 20/20 + 1 = 2, so the page starts at index 20.
-						tmpLvls = (i+1)/Ctrl.LEVELS_PER_SCREEN + 1;
+						page = (i+1)/Ctrl.LEVELS_PER_SCREEN + 1;
 						break;
 					}
 				}
 				else
 				{
 					// The first level is unpassed, so the first page is shown.
-					tmpLvls = 1;
+					page = 1;
 					break;
 				}
 			}
 			// Turns the 1-based page number into the index of that page's first level.
-			Ctrl.Inst.firstLevelOnPage = tmpLvls*Ctrl.LEVELS_PER_SCREEN - Ctrl.LEVELS_PER_SCREEN;
+			Ctrl.Inst.firstLevelOnPage = page*Ctrl.LEVELS_PER_SCREEN - Ctrl.LEVELS_PER_SCREEN;
 		}
 
 		int curLvl = 0;
 		//generate board		
 		for(int i=Ctrl.Inst.firstLevelOnPage;i<Ctrl.Inst.firstLevelOnPage+Ctrl.LEVELS_PER_SCREEN;i++)
 		{
-			// roundX counts the buttons placed in the current row.
-			roundX++;
+			buttonsInRow++;
 			// Stops early on a last page when the save holds fewer entries.
 			if(i >= stat.gameData.Count)
 				break;
@@ -110,18 +109,18 @@ public class LevelsController : MonoBehaviour
 				
 				// Index 0 of GetComponentsInChildren is the button's own renderer, so 1–3 are the
 				// star children in prefab order.
-				int tmpHiScore = stat.gameData[i].record;
+				int record = stat.gameData[i].record;
 
 				(item.GetComponentsInChildren<SpriteRenderer>()[1]).enabled = true;
 
 				// The second star needs two thirds of HI_SCORE; e.g. HI_SCORE 3000 needs 2000.
-				if(tmpHiScore >= lvl.HI_SCORE/1.50f)
+				if(record >= lvl.HI_SCORE/1.50f)
 				{
 					//show star
 					(item.GetComponentsInChildren<SpriteRenderer>()[2]).enabled = true;
 				}
 
-				if(tmpHiScore >= lvl.HI_SCORE)
+				if(record >= lvl.HI_SCORE)
 				{
 					//show star
 					(item.GetComponentsInChildren<SpriteRenderer>()[3]).enabled = true;
@@ -147,9 +146,9 @@ public class LevelsController : MonoBehaviour
 			startX += ofsX;
 			
 			// After four buttons, wrap to a new row 0.27 units lower.
-			if(roundX == 4)
+			if(buttonsInRow == 4)
 			{
-				roundX = 0;
+				buttonsInRow = 0;
 				startX = curX;
 				curY -= 0.27f;
 			}
