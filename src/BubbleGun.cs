@@ -93,9 +93,8 @@ public class BubbleGun : MonoBehaviour {
 			}
 			
 			x = x + Time.deltaTime * speed * Mathf.Cos(degToRad(angle));
-			// The two negations cancel, so y grows with the sine: at 90 degrees the bubble goes
-			// straight up.
-			y = y + Time.deltaTime * speed * (-1) * Mathf.Sin(degToRad(angle)) * (-1);
+			// y grows with the sine: at 90 degrees the bubble goes straight up.
+			y = y + Time.deltaTime * speed * Mathf.Sin(degToRad(angle));
 			Vector3 pos = new Vector3(x, y, transform.position.z);
 			transform.position = pos;
 		}
@@ -209,7 +208,7 @@ public class BubbleGun : MonoBehaviour {
 				}
 				
 				_x = _x + dotStep * Mathf.Cos(degToRad(_angle));
-				_y = _y + dotStep * (-1) * Mathf.Sin(degToRad(_angle)) * (-1);
+				_y = _y + dotStep * Mathf.Sin(degToRad(_angle));
 				
 				// Прицел коснулся границы.
 				if (_x - b_width/2 <= Ctrl.Inst.worldMinX) { // Левая граница.
@@ -393,7 +392,7 @@ public class BubbleGun : MonoBehaviour {
 				Ctrl.Inst.needRechargeGun = true;
 				return;
 			}
-			float y = col.transform.position.y + (-1) * col.GetComponent<SpriteRenderer>().sprite.bounds.size.y / 2 - b_width / 2;
+			float y = col.transform.position.y - col.GetComponent<SpriteRenderer>().sprite.bounds.size.y / 2 - b_width / 2;
 			Vector3 tmp = new Vector3(transform.position.x, y, transform.position.z);
 			
 			int posInLINE = 0; // От 1 до 9 ВКЛЮЧИТЕЛЬНО то есть 10 вариаций, а не 11. -1 на обнаружение касания с левым и правым торцом.
